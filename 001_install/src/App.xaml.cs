@@ -1,0 +1,8 @@
+using System.Windows;
+
+namespace install
+{
+    public partial class App : Application
+    {
+    }
+}
