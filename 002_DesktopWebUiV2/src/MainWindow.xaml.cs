@@ -311,15 +311,15 @@ namespace DesktopWebUiV2
             SearchField.Watermark = "Search Designs";
             UpdateViewOnline();
 
-            SaveModelButton.Visibility = Visibility.Hidden;
+            SaveModelButton.Visibility = System.Windows.Visibility.Hidden;
         }
 
         private void Components_MouseUp(object sender, MouseButtonEventArgs e) 
         {
             SearchField.Watermark = "Search Components";
-            ViewOnlineButton.Visibility = Visibility.Hidden;
+            ViewOnlineButton.Visibility = System.Windows.Visibility.Hidden;
 
-            SaveModelButton.Visibility = Visibility.Visible;
+            SaveModelButton.Visibility = System.Windows.Visibility.Visible;
         }
 
         private void StatusText_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)
@@ -645,7 +645,7 @@ namespace DesktopWebUiV2
             if (designEntityAndDTO == null)
             {
                 CurrentDesignURL = null;
-                ViewOnlineButton.Visibility = Visibility.Hidden;
+                ViewOnlineButton.Visibility = System.Windows.Visibility.Hidden;
                 return;
             }
 
@@ -656,12 +656,12 @@ namespace DesktopWebUiV2
                 // The link is built only when both host and path are non-blank, and is joined with
                 // one slash; otherwise the View Online button is hidden.
                 CurrentDesignURL = design.LandingPageHost + "/" + design.LandingPageURL;
-                ViewOnlineButton.Visibility = Visibility.Visible;
+                ViewOnlineButton.Visibility = System.Windows.Visibility.Visible;
             }
             else
             {
                 CurrentDesignURL = null;
-                ViewOnlineButton.Visibility = Visibility.Hidden;
+                ViewOnlineButton.Visibility = System.Windows.Visibility.Hidden;
             }
         }
     }
