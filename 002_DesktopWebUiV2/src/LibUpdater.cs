@@ -17,7 +17,8 @@ namespace DesktopWebUiV2
 
     public class LibUpdater
     {
-        private const string BASE_URL = "https://libraries.example/system/files/pads/";
+        // The libraryDownloadUrl setting, so a run can point at another server.
+        private static string BASE_URL { get { return Properties.Settings.Default.libraryDownloadUrl; } }
         private const string LOCAL_PATH = "C:\\MiroTra\\SystemVision Cloud Import Tool\\SVCloudLibraries\\";
 
         private const string LIB_VERSIONS_FILE = "LibVersions.json";

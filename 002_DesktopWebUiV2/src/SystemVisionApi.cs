@@ -185,7 +185,8 @@ namespace DesktopWebUiV2
             worker.RunWorkerAsync();
         }
 
-        private static Uri BASE_URL = new Uri("https://api.import-service.example/api/1.0");
+        // The importServiceUrl setting, so a run can point at another server.
+        private static Uri BASE_URL { get { return new Uri(Properties.Settings.Default.importServiceUrl); } }
 
         private static string COMPONENTS_API = "components";
         private static string COMPONENTS_LIST_API = "components/list";

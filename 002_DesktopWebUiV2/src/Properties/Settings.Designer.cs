@@ -179,5 +179,29 @@ namespace DesktopWebUiV2.Properties {
                 this["auth0Expiry"] = value;
             }
         }
+
+        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("https://api.import-service.example/api/1.0")]
+        public string importServiceUrl {
+            get {
+                return ((string)(this["importServiceUrl"]));
+            }
+            set {
+                this["importServiceUrl"] = value;
+            }
+        }
+        
+        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("https://libraries.example/system/files/pads/")]
+        public string libraryDownloadUrl {
+            get {
+                return ((string)(this["libraryDownloadUrl"]));
+            }
+            set {
+                this["libraryDownloadUrl"] = value;
+            }
+        }
     }
 }

@@ -1,0 +1,1 @@
+.model q2n2222 NPN(IS=14.34f BF=255.9 VAF=74.03)
