@@ -137,6 +137,7 @@ namespace DesktopWebUiV2
             Model = new ComponentViewModel();
             Model.LibsUpdated = libsUpdated;
             DataContext = Model;
+            Username.Text = Properties.Settings.Default.username;
 
             Utilities.AppendLog("Main window opened");
             Application.Current.ShutdownMode = ShutdownMode.OnMainWindowClose;
@@ -224,6 +225,8 @@ namespace DesktopWebUiV2
 
         private void componentListView_Select(object sender, SelectionChangedEventArgs e)
         {
+            if (componentListView.SelectedItem != null)
+                componentDisplay.DataContext = ((KeyValuePair<string, ComponentVhdl>)componentListView.SelectedItem).Value;
         }
 
         private void componentListView_MouseLeftButtonDown(object sender, MouseButtonEventArgs e)
@@ -238,6 +241,10 @@ namespace DesktopWebUiV2
 
             // Perform the hit test against a given portion of the visual object tree.
             VisualTreeHelper.HitTest(this, null, new HitTestResultCallback(hitTestHandler), new PointHitTestParameters(pt));
+
+            // Only a press on the selected component drags it out as a .vhd file.
+            if (((FrameworkElement)sender).DataContext is KeyValuePair<string, ComponentVhdl> pair && pair.Equals(componentListView.SelectedItem))
+                DragDrop.DoDragDrop(componentListView, Utilities.CreateVhdlFileDrop(pair.Value.Name, pair.Value.Src), DragDropEffects.Copy);
         }
 
         private HitTestResultBehavior hitTestHandler(HitTestResult result)
