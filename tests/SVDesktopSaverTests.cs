@@ -41,8 +41,8 @@ namespace SVWebImport.Tests
         {
             new SVDesktopSaver().ImportComponent(Gate());
 
-            Assert.Equal(Gate().Src, File.ReadAllText(Libraries + "\\USERLIB\\vhdl\\and2.vhd"));
-            string symbol = File.ReadAllText(Libraries + "\\USERLIB\\sym\\and2.1");
+            Assert.Equal(Gate().Src, Read("\\USERLIB\\vhdl\\and2.vhd"));
+            string symbol = Read("\\USERLIB\\sym\\and2.1");
             Assert.Contains("D -40 -30 40 30\n", symbol);
             Assert.Contains("P 1 -40 20 -20 20 0 2 0\n", symbol);
             Assert.Contains("P 2 40 0 20 0 0 3 0\n", symbol);

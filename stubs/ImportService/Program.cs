@@ -74,7 +74,8 @@ namespace ImportService
                     break;
                 case "POST components/list":
                     // One list per reference, in the order asked, empty where nothing matches.
-                    var lists = JArray.Parse(body).Select(r => Components().Where(c => Same(c["ComponentId"], (string)r["ComponentId"]) && (r["library"] == null || r["library"].Type == JTokenType.Null || Same(c["Lib"], (string)r["library"]))));
+                    var components = Components();
+                    var lists = JArray.Parse(body).Select(r => components.Where(c => Same(c["ComponentId"], (string)r["ComponentId"]) && (r["library"] == null || r["library"].Type == JTokenType.Null || Same(c["Lib"], (string)r["library"]))));
                     Answer(context, 200, JsonConvert.SerializeObject(lists));
                     break;
                 case "GET designs":
