@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Threading;
 using Xunit;
 
 namespace SVWebImport.Tests
@@ -52,7 +53,14 @@ namespace SVWebImport.Tests
         {
             var response = new SystemVisionApi().SendMessage("The import tool works");
             Assert.Equal(HttpStatusCode.OK, response.StatusCode);
-            Assert.Contains("\"The import tool works\"", File.ReadAllText(Path.Combine(Service.WorkingFolder, "messages.log")));
+            string log = Path.Combine(Service.WorkingFolder, "messages.log");
+            Assert.Contains("\"The import tool works\"", File.ReadAllText(log));
+
+            // Posted in the background, so the line may take a moment to arrive.
+            new SystemVisionApi().DesignImported("d-gate", "2");
+            for (int i = 0; i < 50 && !File.ReadAllText(log).Contains("?designID=d-gate&revisionID=2 "); i++)
+                Thread.Sleep(100);
+            Assert.Contains("?designID=d-gate&revisionID=2 ", File.ReadAllText(log));
         }
 
         [Fact]

@@ -82,7 +82,7 @@ namespace ImportService
                     ServeDesigns(context, query["designID"], query["revisionID"]);
                     break;
                 case "POST usermessaging":
-                    File.AppendAllText("messages.log", DateTime.Now.ToString("s") + " " + query + " " + body + Environment.NewLine);
+                    File.AppendAllText("messages.log", DateTime.Now.ToString("s") + " " + request.Url.Query + " " + body + Environment.NewLine);
                     Answer(context, 200, "\"OK\"");
                     break;
                 case "POST importtool":
