@@ -58,9 +58,12 @@ namespace SVWebImport.Tests
 
             // Posted in the background, so the line may take a moment to arrive.
             new SystemVisionApi().DesignImported("d-gate", "2");
-            for (int i = 0; i < 50 && !File.ReadAllText(log).Contains("?designID=d-gate&revisionID=2 "); i++)
+            new SystemVisionApi().UserLogin(true, "signed in");
+            for (int i = 0; i < 50 && !(File.ReadAllText(log).Contains("?designID=d-gate&revisionID=2 ")
+                && File.ReadAllText(log).Contains("?loginSucceeded=True \"signed in\"")); i++)
                 Thread.Sleep(100);
             Assert.Contains("?designID=d-gate&revisionID=2 ", File.ReadAllText(log));
+            Assert.Contains("?loginSucceeded=True \"signed in\"", File.ReadAllText(log));
         }
 
         [Fact]

@@ -154,7 +154,7 @@ namespace DesktopWebUiV2
         public void UserLogin(bool loginSucceeded, string message)
         {
             var request = new RestRequest(USER_MESSAGING_API, Method.POST);
-            request.AddParameter("loginSucceeded", loginSucceeded);
+            request.AddParameter("loginSucceeded", loginSucceeded, ParameterType.QueryString);
             // A null message is sent as an empty string body.
             request.AddJsonBody(message ?? "");
             AddDefaultHeaders(request);
