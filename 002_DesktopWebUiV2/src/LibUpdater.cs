@@ -19,7 +19,7 @@ namespace DesktopWebUiV2
     {
         // The libraryDownloadUrl setting, so a run can point at another server.
         private static string BASE_URL { get { return Properties.Settings.Default.libraryDownloadUrl; } }
-        private const string LOCAL_PATH = "C:\\MiroTra\\SystemVision Cloud Import Tool\\SVCloudLibraries\\";
+        internal const string LOCAL_PATH = "C:\\MiroTra\\SystemVision Cloud Import Tool\\SVCloudLibraries\\";
 
         private const string LIB_VERSIONS_FILE = "LibVersions.json";
 

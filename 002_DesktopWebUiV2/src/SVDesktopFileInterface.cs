@@ -5,16 +5,11 @@ namespace DesktopWebUiV2
     /// </summary>
     public class SVDesktopFileInterface
     {
-        // Where the installer registers the libraries with the schematic editor.
-        private const string DEFAULT_LIBRARIES_FOLDER = "C:\\MiroTra\\SystemVision Cloud Import Tool\\SVCloudLibraries";
-
         public string GetPath(string lib, string sub)
         {
+            // Without a setting, the folder that LibUpdater keeps up to date.
             string folder = Properties.Settings.Default.librariesFolder;
-            if (string.IsNullOrWhiteSpace(folder))
-                folder = DEFAULT_LIBRARIES_FOLDER;
-
-            return folder + "\\" + lib + sub;
+            return (string.IsNullOrWhiteSpace(folder) ? LibUpdater.LOCAL_PATH : folder + "\\") + lib + sub;
         }
 
         public string GetSymbolPath(string lib)
