@@ -37,7 +37,6 @@ namespace SVWebImport.Tests
             Service.StandardOutput.ReadLine();
 
             DesktopWebUiV2.Properties.Settings.Default.importServiceUrl = "http://127.0.0.1:" + port + "/api/1.0";
-            DesktopWebUiV2.Properties.Settings.Default.auth0AccessToken = "test-token";
         }
 
         public void Dispose()

@@ -59,11 +59,11 @@ namespace SVWebImport.Tests
             // Posted in the background, so the line may take a moment to arrive.
             new SystemVisionApi().DesignImported("d-gate", "2");
             new SystemVisionApi().UserLogin(true, "signed in");
-            for (int i = 0; i < 50 && !(File.ReadAllText(log).Contains("?designID=d-gate&revisionID=2 ")
-                && File.ReadAllText(log).Contains("?loginSucceeded=True \"signed in\"")); i++)
+            string[] lines = { "?designID=d-gate&revisionID=2 ", "?loginSucceeded=True \"signed in\"" };
+            for (int i = 0; i < 50 && !lines.All(File.ReadAllText(log).Contains); i++)
                 Thread.Sleep(100);
-            Assert.Contains("?designID=d-gate&revisionID=2 ", File.ReadAllText(log));
-            Assert.Contains("?loginSucceeded=True \"signed in\"", File.ReadAllText(log));
+            foreach (string line in lines)
+                Assert.Contains(line, File.ReadAllText(log));
         }
 
         [Fact]
