@@ -33,12 +33,15 @@ namespace install
 
         private string ADMSVersion;
         private string Log;
+        // Set by install to the project path it used, so that its rollback edits the same
+        // sysvis.ini; null during an uninstall.
+        private string ProjectPath;
         private const string LogDateFormat = "MMM d yyyy HH:mm:ss";
         private const string LogErrorText = "FATAL ERROR: ";
         private const string LogWarningText = "UNEXPECTED WARNING: ";
 
         [DllImport("kernel32")]
-        private static extern long WritePrivateProfileString(string section,
+        private static extern int WritePrivateProfileString(string section,
             string key, string val, string filePath);
 
         [DllImport("kernel32")]
@@ -217,7 +220,7 @@ namespace install
             {
                 sddHome = sddHome.Substring(0, sddHome.Length - 1);
             }
-            if (sddHome.EndsWith(SDD_HOME))
+            if (sddHome.ToUpper().EndsWith(SDD_HOME))
             {
                 sddHome = sddHome.Substring(0, sddHome.Length - SDD_HOME.Length - 1);
             }
@@ -512,6 +515,7 @@ namespace install
             // Ensures exactly one trailing backslash before file names are appended, so
             // "D:\proj\\" and "D:\proj" both give "D:\proj\".
             projectPath = projectPath.TrimEnd('\\') + "\\";
+            ProjectPath = projectPath;
 
             // Find path to adms.ini
             SetADMSVersion();
@@ -754,9 +758,23 @@ namespace install
             }
             Mouse.OverrideCursor = Cursors.Wait;
             string toolInstallPath = GetToolInstallPath(standardPath);
-            // Unlike install, there is no folder prompt here; the WDIR lookup alone decides the
-            // project path.
-            string projectPath = GetWDIREnvVar() + "\\";
+            // A failed install rolls back the project path it used. Uninstall takes the WDIR
+            // lookup and, like install, asks for the folder when that gives none; without one the
+            // project sysvis.ini is left as it is.
+            string projectPath = ProjectPath ?? GetWDIREnvVar();
+            if (projectPath == null)
+            {
+                System.Windows.Forms.FolderBrowserDialog fbd = new System.Windows.Forms.FolderBrowserDialog();
+                fbd.Description = "The environment variable WDIR was not found. Select the project path.";
+                if (fbd.ShowDialog() == System.Windows.Forms.DialogResult.OK && !string.IsNullOrWhiteSpace(fbd.SelectedPath))
+                {
+                    projectPath = fbd.SelectedPath;
+                }
+                else
+                {
+                    AppendLog("UNEXPECTED WARNING: Project path not selected, its sysvis.ini is not rolled back");
+                }
+            }
             AppendLog("Finished getting paths");
 
             // Find path to adms.ini
@@ -796,8 +814,12 @@ namespace install
                     AppendLog("Finished deleting " + standardPath + RUN_SVWEB_IMPORT_NAME);
                 }
 
-                RollbackSysVisIniFile(projectPath + SYSVIS_INI_FILENAME);
-                AppendLog("Finished rolling back " + projectPath + SYSVIS_INI_FILENAME);
+                if (projectPath != null)
+                {
+                    projectPath = projectPath.TrimEnd('\\') + "\\";
+                    RollbackSysVisIniFile(projectPath + SYSVIS_INI_FILENAME);
+                    AppendLog("Finished rolling back " + projectPath + SYSVIS_INI_FILENAME);
+                }
 
                 RollbackSysVisIniFile(standardPath + SYSVIS_INI_FILENAME);
                 AppendLog("Finished rolling back " + standardPath + SYSVIS_INI_FILENAME);
@@ -830,8 +852,9 @@ namespace install
                     AppendLog("Finished deleting directory " + toolInstallPath);
                 }
 
-                // Remove the directory
-                if (Directory.Exists(USERLIB_FOLDER))
+                // Only an uninstall removes the user library; install never creates it, so a failed
+                // install (which set ProjectPath) leaves it.
+                if (ProjectPath == null && Directory.Exists(USERLIB_FOLDER))
                 {
                     DeleteDirectory(USERLIB_FOLDER);
                     AppendLog("Finished deleting directory C:\\MiroTra\\SystemVision Cloud Import Tool\\SVCloudLibraries\\USERLIB");
