@@ -27,7 +27,7 @@ namespace SVWebImport.Tests
             return new ComponentVhdl
             {
                 Name = "AND2", Title = "And gate", Prefix = "u", Lib = "UserLib", Cx = 40, Cy = 30,
-                Src = "library ieee;\nentity and2 is\n port (a, b : in std_logic;\n y : out std_logic);\nend entity and2;\narchitecture rtl of and2 is\nbegin\n y <= a and b; -- gate\nend architecture;\n",
+                Src = "library ieee;\nentity and2 is\n port (a, b : in std_logic;\n y : out std_logic);\nend entity and2;\nArchitecture rtl OF and2 is\nbegin\n y <= a and b; -- gate\nend architecture;\n",
                 Pins = new List<Pin>
                 {
                     new Pin { Name = "a", Mode = PinMode.In, SubType = "std_logic", Orientation = PinOrientation.West, Y = 10 },
@@ -44,6 +44,7 @@ namespace SVWebImport.Tests
             Assert.Equal(Gate().Src, Read("\\USERLIB\\vhdl\\and2.vhd"));
             string symbol = Read("\\USERLIB\\sym\\and2.1");
             Assert.Contains("D -40 -30 40 30\n", symbol);
+            Assert.Contains("Pin Order=A B Y\n", symbol);
             Assert.Contains("P 1 -40 20 -20 20 0 2 0\n", symbol);
             Assert.Contains("P 2 40 0 20 0 0 3 0\n", symbol);
             Assert.Contains("b -20 -30 20 30\n", symbol);
@@ -93,14 +94,20 @@ namespace SVWebImport.Tests
             Directory.CreateDirectory(Libraries + "\\SVWEBLIB\\vhdl");
             Directory.CreateDirectory(Libraries + "\\SVWEBLIB\\sym");
             File.WriteAllText(Libraries + "\\SVWEBLIB\\vhdl\\and2.vhd", gate.Src);
-            File.WriteAllText(Libraries + "\\SVWEBLIB\\sym\\and2.1", "V 53\nD -40 -30 40 30\nU 0 0 10 0 3 0 REFDES=U?\nU 0 0 10 0 3 0 PINORDER=A\n+ Y\n"
+            string symbol = "V 53\nD -40 -30 40 30\nU 0 0 10 0 3 0 REFDES=U?\nU 0 0 10 0 3 0 PINORDER=A\n+ Y\n"
                 + "P 1 -40 20 -20 20 0 2 0\nA 0 0 10 0 3 0 PINTYPE=IN\nA 0 0 10 0 3 0 VHDL_TYPE=std_logic\nL 0 0 0 0 3 0 0 0 A\n"
-                + "P 2 40 0 20 0 0 3 0\nA 0 0 10 0 3 0 PINTYPE=OUT\nA 0 0 10 0 3 0 VHDL_TYPE=std_logic\nL 0 0 0 0 3 0 0 0 Y\nE\n");
+                + "P 2 40 0 20 0 0 3 0\nA 0 0 10 0 3 0 PINTYPE=OUT\nA 0 0 10 0 3 0 VHDL_TYPE=std_logic\nL 0 0 0 0 3 0 0 0 Y\n";
+            File.WriteAllText(Libraries + "\\SVWEBLIB\\sym\\and2.1", symbol + "E\n");
 
             var error = Assert.Throws<Exception>(() => saver.VerifySVWebLibFilesExist(new List<ComponentVhdl> { gate, missing }));
             Assert.Equal("The following VHDL files are missing from SVWEBLIB:\n  - nothere\nThe following symbol files are missing from SVWEBLIB:\n  - nothere\n", error.Message);
 
             saver.VerifyPins(new List<ComponentVhdl> { gate });
+            // The last pin's lines may end the file.
+            File.WriteAllText(Libraries + "\\SVWEBLIB\\sym\\and2.1", symbol);
+            saver.VerifyPins(new List<ComponentVhdl> { gate });
+            var quantity = new SymbolDataReader("P 1 -40 20 -20 20 0 2 0\nA 0 0 10 0 3 0 PINTYPE=INOUT_QUANTITY\nL 0 0 0 0 3 0 0 0 V\nE\n").GetPins("q");
+            Assert.Equal(PinMode.Inout, quantity[0].Mode);
             gate.Pins[1].Y = 20;
             error = Assert.Throws<Exception>(() => saver.VerifyPins(new List<ComponentVhdl> { gate }));
             Assert.Equal("The following symbol files have incorrect pin locations:\n  - and2: y\n", error.Message);

@@ -36,7 +36,8 @@ namespace DesktopWebUiV2
                     browserContextMenu.Placement = PlacementMode.Bottom;
                     browserContextMenu.IsOpen = true;
                     IsContextMenuOpen = true;
-                    Window window = Window.GetWindow(browserContextMenu);
+                    // The menu lives in its own popup, so the window is the button's.
+                    Window window = Window.GetWindow(button);
 
                     // When the menu would pass the right edge of the window, it is shifted so its
                     // right edge lines up with the button's.

@@ -116,20 +116,31 @@ namespace DesktopWebUiV2
         //Unzip a library
         private bool Extract(string lib)
         {
+            // True while the old folder is aside and the new one is not yet complete.
+            bool restoreOld = false;
             //Rename the current directory
             try
             {
                 // The old folder is moved aside first so ExtractToDirectory gets an empty target;
                 // if there is no existing folder, Move throws and the update fails.
                 Directory.Move(LOCAL_PATH + lib, LOCAL_PATH + lib + TEMP_SUFFIX);
+                restoreOld = true;
                 ZipFile.ExtractToDirectory(LOCAL_PATH + lib + ZIP_EXTENSION, LOCAL_PATH + lib);
-                // The old copy is removed only after extraction succeeds; when extraction fails
-                // the "_Temp" folder stays and the library folder may not exist.
+                restoreOld = false;
+                // The old copy is removed only after extraction succeeds.
                 Directory.Delete(LOCAL_PATH + lib + TEMP_SUFFIX, true);
             }
             catch (Exception e)
             {
                 Utilities.AppendLog("Unable to extract " + lib + ": " + e.Message);
+                // A failed extraction puts the old library back, so it stays in use and the next
+                // update can move it aside again.
+                if (restoreOld)
+                {
+                    if (Directory.Exists(LOCAL_PATH + lib))
+                        Directory.Delete(LOCAL_PATH + lib, true);
+                    Directory.Move(LOCAL_PATH + lib + TEMP_SUFFIX, LOCAL_PATH + lib);
+                }
                 return false;
             }
 

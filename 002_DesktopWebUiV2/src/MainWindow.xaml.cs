@@ -285,9 +285,10 @@ namespace DesktopWebUiV2
 
         private void Refresh_Button_Click(object sender, RoutedEventArgs e)
         {
-            // Replaces the bound view model; the Model field keeps the previous instance, which
-            // ImportDesign still reads.
-            DataContext = new ComponentViewModel();
+            // Replaces the view model that is bound and that ImportDesign reads, keeping its
+            // LibsUpdated.
+            Model = new ComponentViewModel { LibsUpdated = Model != null && Model.LibsUpdated };
+            DataContext = Model;
         }
 
         private void Login_Button_Click(object sender, RoutedEventArgs e)
@@ -360,6 +361,8 @@ namespace DesktopWebUiV2
                 getFullDTO.RunWorkerCompleted += delegate (object send, RunWorkerCompletedEventArgs ev)
                 {
                     design.loadVisible = false;
+                    if (ev.Error != null || design.designDTO == null)
+                        Utilities.ShowErrorMessage("Could not load the selected design");
                     UpdateViewOnline();
                 };
 

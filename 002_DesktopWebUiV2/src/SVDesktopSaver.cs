@@ -60,9 +60,8 @@ namespace DesktopWebUiV2
                 // case-insensitively, so the template's own name spelling still matches the model.
                 var matches = Regex.Matches(model, @"(?<=" + variable.VHDLVariableName + @"\s*:\s*\w*\s*:=\s+)[\d\we.+-]+", RegexOptions.IgnoreCase);
                 if(matches.Count == 0) continue;
-                // DEVICE_TEMP takes the second match, so a model with only one DEVICE_TEMP
-                // assignment throws here.
-                string val = variable.VHDLVariableName == "DEVICE_TEMP" ? matches[1].Value : matches[0].Value;
+                // DEVICE_TEMP takes the second match when the model assigns it more than once.
+                string val = variable.VHDLVariableName == "DEVICE_TEMP" && matches.Count > 1 ? matches[1].Value : matches[0].Value;
                 variable.VHDLVariableValue = val.ToUpper();
                 symbolVHDLVariableReader.SetVariable(variable.VHDLVariableName, variable.VHDLVariableValue);
             }

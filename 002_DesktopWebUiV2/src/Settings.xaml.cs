@@ -80,6 +80,7 @@ namespace DesktopWebUiV2
                 Properties.Settings.Default.librariesFolder = libraryFileChooser.SelectedPath;
                 LibrariesFolder.Text = libraryFileChooser.SelectedPath;
             }
+            libraryFileChooser.Dispose();
         }
     }
 }

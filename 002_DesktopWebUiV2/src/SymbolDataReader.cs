@@ -177,13 +177,13 @@ namespace DesktopWebUiV2
                 }
                 else throw new Exception("Found a non-orthogonal pin in " + compName);
 
-                // Reads lines after the P line until one is not A, L or Q; needs a
-                // newline-terminated line after them, or IndexOf returns -1 and Substring throws.
+                // Reads lines after the P line until one is not A, L or Q; the end of the
+                // contents reads as an empty line.
                 while (true)
                 {
                     var lineIndex = lines.IndexOf('\n');
-                    var line = lines.Substring(0, lineIndex).Trim();
-                    lines = lines.Substring(lineIndex + 1);
+                    var line = (lineIndex < 0 ? lines : lines.Substring(0, lineIndex)).Trim();
+                    lines = lineIndex < 0 ? "" : lines.Substring(lineIndex + 1);
 
                     var pinTypeMatch = pinTypeRegex.Match(line);
                     if (pinTypeMatch.Success)
@@ -212,14 +212,13 @@ namespace DesktopWebUiV2
                             else if (pinType.Contains("QUANTITY"))
                             {
                                 newSymbolPin.Type = PinType.Quantity;
-                                // Checks run in order, so "INOUT_" types already match "IN_" first
-                                // and never reach the Inout branch.
-                                if (pinType.Contains("IN_"))
+                                // "INOUT_" also contains "OUT_", so it is checked first.
+                                if (pinType.Contains("INOUT_"))
+                                    newSymbolPin.Mode = PinMode.Inout;
+                                else if (pinType.Contains("IN_"))
                                     newSymbolPin.Mode = PinMode.In;
                                 else if (pinType.Contains("OUT_"))
                                     newSymbolPin.Mode = PinMode.Out;
-                                else if (pinType.Contains("INOUT_"))
-                                    newSymbolPin.Mode = PinMode.Inout;
                             }
                             else if (pinType == "TERMINAL")
                             {

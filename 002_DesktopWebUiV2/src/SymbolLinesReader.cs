@@ -18,7 +18,8 @@ namespace DesktopWebUiV2
                 for (var i = 0; i < SymbolLines.Count(); i++)
                 {
                     var str = SymbolLines[i];
-                    if (!str.Contains('\n'))
+                    // The empty piece after a final newline is no line of its own.
+                    if (!str.Contains('\n') && !(str.Length == 0 && i == SymbolLines.Count() - 1))
                         SymbolLines[i] += '\n';
                 }
                 return String.Concat(SymbolLines);

@@ -67,11 +67,12 @@ namespace DesktopWebUiV2
                 if (Regex.IsMatch(SymbolLines[i], "VHDLFILE="))
                 {
                     // A CR is added back because the replacement also swallows the line's old CR.
-                    SymbolLines[i] = Regex.Replace(SymbolLines[i], @"(VHDLFILE=).*", @"VHDLFILE=" + fileName + @"" + "\r");
+                    // The names are written as they are, with no "$" substitution.
+                    SymbolLines[i] = Regex.Replace(SymbolLines[i], @"(VHDLFILE=).*", m => @"VHDLFILE=" + fileName + @"" + "\r");
                 }
                 else if (Regex.IsMatch(SymbolLines[i], "VHDL="))
                 {
-                    SymbolLines[i] = Regex.Replace(SymbolLines[i], @"(VHDL=).*", @"VHDL=" + componentName + "(DEFAULT)" + "\r");
+                    SymbolLines[i] = Regex.Replace(SymbolLines[i], @"(VHDL=).*", m => @"VHDL=" + componentName + "(DEFAULT)" + "\r");
                 }
             }
         }

@@ -48,8 +48,11 @@ namespace DesktopWebUiV2.Converters
                 // matches as well.
                 file = Regex.Replace(file, @".svg", ".xaml");
                 RemoveBadXaml(file);
-                DrawingGroup img = (DrawingGroup)XamlReader.Load(new XmlTextReader(file));
-                return img;
+                using (XmlTextReader reader = new XmlTextReader(file))
+                {
+                    DrawingGroup img = (DrawingGroup)XamlReader.Load(reader);
+                    return img;
+                }
             }
             catch (Exception)
             {

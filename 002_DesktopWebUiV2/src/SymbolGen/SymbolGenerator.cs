@@ -190,8 +190,8 @@ namespace DesktopWebUiV2.SymbolGen
                 }
             }
             
-            // When more than one name is found, the first is dropped.
-            if(validPins.Count > 1)
+            // A leading object class, as in "terminal p, n : electrical", is not a pin name.
+            if(validPins.Count > 1 && Regex.IsMatch(validPins[0], @"^(signal|terminal|quantity)\b", RegexOptions.IgnoreCase))
             {
                 validPins.RemoveAt(0);
             }
@@ -347,12 +347,12 @@ namespace DesktopWebUiV2.SymbolGen
         }
 
         /// <summary>
-        /// Case-sensitive, so only a lowercase "architecture ... of" is found; otherwise the name
-        /// falls back to DEFAULT.
+        /// Keywords match in any case, as VHDL allows; without an architecture the name falls
+        /// back to DEFAULT.
         /// </summary>
         private string GetArchitecture()
         {
-            Regex pattern = new Regex(@"architecture (\S+) of");
+            Regex pattern = new Regex(@"architecture (\S+) of", RegexOptions.IgnoreCase);
             Match match = pattern.Match(this.Src);
 
             if(match.Success)
