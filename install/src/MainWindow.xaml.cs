@@ -110,13 +110,13 @@ namespace install
             string currDir = Environment.CurrentDirectory;
             // Starts from the current directory if it lies under an SDD_HOME folder; otherwise
             // searches BASE_FOLDER.
-            int ddHomeIndex = currDir.ToUpper().IndexOf(SDD_HOME);
-            if (ddHomeIndex != -1)
+            int sddHomeIndex = currDir.ToUpper().IndexOf(SDD_HOME);
+            if (sddHomeIndex != -1)
             {
-                // Keeps the path up to and including SDD_HOME (8 characters). The match ignores
+                // Keeps the path up to and including SDD_HOME. The match ignores
                 // case because only the copy is upper-cased, so "C:\Tools\sdd_home\standard" gives
                 // "C:\Tools\sdd_home".
-                sddHomeTextBox.Text = currDir.Substring(0, ddHomeIndex + 8);
+                sddHomeTextBox.Text = currDir.Substring(0, sddHomeIndex + SDD_HOME.Length);
             }
             else
             {
@@ -147,10 +147,10 @@ namespace install
                     var match = regex.Match(subDirs[i]);
                     if (match.Success && match.Groups.Count == 2)
                     {
-                        float temp = float.Parse(match.Groups[1].ToString());
-                        if (temp > vxVersion)
+                        float version = float.Parse(match.Groups[1].ToString());
+                        if (version > vxVersion)
                         {
-                            vxVersion = temp;
+                            vxVersion = version;
                             path = subDirs[i] + "\\" + SDD_HOME;
                         }
                     }
@@ -230,10 +230,10 @@ namespace install
             int lastSlash = sddHome.LastIndexOf("\\");
             sddHome = sddHome.Substring(lastSlash + 1).Replace('.', '_');
             string triedEnvVarName = "WDIR_" + sddHome;
-            string extension = Environment.GetEnvironmentVariable(triedEnvVarName);
-            if (!string.IsNullOrWhiteSpace(extension))
+            string projectPath = Environment.GetEnvironmentVariable(triedEnvVarName);
+            if (!string.IsNullOrWhiteSpace(projectPath))
             {
-                return extension;
+                return projectPath;
             }
             List<string> wdirEnvVariables = new List<string>();
             List<string> wdirEnvVariableValues = new List<string>();
