@@ -627,8 +627,8 @@ namespace DesktopWebUiV2
             SaveFileDialog fileDialog = new SaveFileDialog();
             fileDialog.Title = "Save Component";
 
-            // ModelType 1 is saved as a SPICE .mod file; every other value is saved as VHDL .vhd.
-            if (vhdl.ModelType == 1)
+            // A SPICE model is saved as a .mod file; every other type is saved as VHDL .vhd.
+            if (vhdl.ModelType == (int)ModelType.Spice)
             {
                 fileDialog.Filter = "SPICE File|*.mod|All Files|*.*";
                 // InitialDirectory is unset here, so the suggested name is just the component name

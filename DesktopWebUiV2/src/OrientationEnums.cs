@@ -31,10 +31,10 @@ namespace DesktopWebUiV2
         /// The mirrored values continue after the rotations: 4, 5, 6, 7, each equal to its rotation
         /// plus 4.
         /// </summary>
-        MIRROR_X = ROTATE_180 + 2,
-        MIRROR_X90 = ROTATE_270 + 2,
-        MIRROR_X180 = ROTATE_270 + 3,
-        MIRROR_X270 = ROTATE_270 + 4,
+        MIRROR_X = 4,
+        MIRROR_X90 = 5,
+        MIRROR_X180 = 6,
+        MIRROR_X270 = 7,
     }
 
 }

@@ -126,9 +126,9 @@ namespace DesktopWebUiV2
                     throw new Exception("Could not create the directory " + symbolFilePath);
                 }
 
-            // ModelType 1 is a SPICE model stored beside the symbols as .mod; every other type
+            // A SPICE model is stored beside the symbols as .mod; every other type
             // goes to the VHDL folder as .vhd.
-            var compFile = component.ModelType == 1 ? GetPathInFolder(symbolFilePath, compName + ".mod") : GetPathInFolder(vhdlPath, compName + ".vhd");
+            var compFile = component.ModelType == (int)ModelType.Spice ? GetPathInFolder(symbolFilePath, compName + ".mod") : GetPathInFolder(vhdlPath, compName + ".vhd");
             var compSymbol = GetPathInFolder(symbolFilePath, compName + ".1");
             // The model and symbol are checked separately, so a missing symbol is rebuilt even
             // when the model file already exists.
@@ -142,7 +142,7 @@ namespace DesktopWebUiV2
                     var generator = new SymbolGenerator(component);
                     newSymbol = generator.Generate();
                 }
-                else newSymbol = component.ModelType == 1 ? SpiceTemplateToModel(compSrc, Path.GetFileName(compFile), compTemplate) : VhdlTemplateToModel(compSrc, compName, Path.GetFileName(compFile), compTemplate);
+                else newSymbol = component.ModelType == (int)ModelType.Spice ? SpiceTemplateToModel(compSrc, Path.GetFileName(compFile), compTemplate) : VhdlTemplateToModel(compSrc, compName, Path.GetFileName(compFile), compTemplate);
                 File.WriteAllText(compSymbol, newSymbol);
             }
 

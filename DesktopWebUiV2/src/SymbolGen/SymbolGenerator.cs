@@ -37,7 +37,7 @@ namespace DesktopWebUiV2.SymbolGen
         /// </summary>
         public string Generate()
         {
-            bool IsSpice = this.Component.ModelType == 1;
+            bool IsSpice = this.Component.ModelType == (int)ModelType.Spice;
             string Symbol = "V 53\n" + "K ";
 
             // Seeding from a fresh GUID gives every call its own 12-digit key: one digit from 1 to
