@@ -36,15 +36,15 @@ namespace DesktopWebUiV2
                 // null or switches.
                 if (state.acceptableCharacter(toParse[i], i, toParse))
                 {
-                    ParserState tempState = state;
+                    ParserState previousState = state;
                     state = state.changeState(toParse[i], i, toParse);
 
                     // The section is formatted by the state that collected it, and the character
                     // that caused the switch is neither appended nor consumed, so the next state
                     // reads it again.
-                    if (state == null || tempState != state)
+                    if (state == null || previousState != state)
                     {
-                        String formatted = tempState.format(collected.ToString());
+                        String formatted = previousState.format(collected.ToString());
                         collected = new StringBuilder();
                         return formatted;
                     }

@@ -132,15 +132,15 @@ namespace DesktopWebUiV2
         {
             // Matching is done on the upper-cased, space-free text, so "10 meg" and "10MEG" both
             // match "MEG".
-            string hmmm = value.ToUpper().Replace(" ", "");
+            string normalized = value.ToUpper().Replace(" ", "");
             foreach (var prefix in SIPrefix2ExponentMap)
             {
                 // IndexOf finds the prefix anywhere, not just as a suffix: "1.5MEG" gives "1.5e6",
                 // and "2FOO" matches "F" and gives "2e-15".
-                var index = hmmm.IndexOf(prefix.Key);
+                var index = normalized.IndexOf(prefix.Key);
                 if (index != -1)
                 {
-                    var value_as_string = hmmm.Substring(0, index);
+                    var value_as_string = normalized.Substring(0, index);
                     double value_as_double;
 
                     // Also covers an empty number part, such as "MEG" alone.
@@ -163,14 +163,14 @@ namespace DesktopWebUiV2
 
             // Time with no prefix and no "S" gets "SEC" added, e.g. "5" gives "5SEC"; any "S" in
             // the text leaves it unchanged.
-            if (type == "time" && !hmmm.Contains("S"))
+            if (type == "time" && !normalized.Contains("S"))
             {
-                hmmm += "SEC";
+                normalized += "SEC";
             }
 
             // Non-time values with no prefix come back upper-cased and without spaces, not as the
             // original text.
-            return hmmm;
+            return normalized;
         }
         private static string ConvertVectorValue(string value, string type)
         {
