@@ -237,7 +237,7 @@ namespace DesktopWebUiV2
             }
 
             // Retrieve the coordinates of the mouse position.
-            System.Windows.Point pt = e.GetPosition((UIElement)this);
+            System.Windows.Point pt = e.GetPosition(this);
 
             // Perform the hit test against a given portion of the visual object tree.
             VisualTreeHelper.HitTest(this, null, new HitTestResultCallback(hitTestHandler), new PointHitTestParameters(pt));

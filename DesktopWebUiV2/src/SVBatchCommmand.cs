@@ -115,11 +115,9 @@ namespace DesktopWebUiV2
 
         public string wireSegmentToString(int x1, int y1, int x2, int y2)
         {
-            string rv = "";
             // Writes x1 x2 y1 y2 in that order, not x1 y1 x2 y2; the reader of this segment must
             // expect the same order.
-            rv += (x1 + " " + x2 + " " + y1 + " " + y2);
-            return rv;
+            return x1 + " " + x2 + " " + y1 + " " + y2;
         }
 
         public void addWireComponentsPointByPointCommand(int x1, int y1, int x2, int y2, string netLabel, string netType)

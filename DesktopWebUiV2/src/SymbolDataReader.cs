@@ -279,8 +279,7 @@ namespace DesktopWebUiV2
                 // non-zero index.
                 if (!match.Success || match.Index > 0)
                     break;
-                var str2 = match.Groups[1].ToString();
-                str += " " + str2.Trim();
+                str += " " + match.Groups[1].ToString().Trim();
                 lines = lines.Substring(lines.IndexOf('\n') + 1);
             }
 

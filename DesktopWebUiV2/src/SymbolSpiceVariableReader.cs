@@ -22,7 +22,7 @@ namespace DesktopWebUiV2
             {
                 if (Regex.IsMatch(SymbolLines[i], "SPICEFILE="))
                 {
-                    SymbolLines[i] = Regex.Replace(SymbolLines[i], @"(SPICEFILE=).*", m => @"SPICEFILE=" + fileName + @"" + "\r");
+                    SymbolLines[i] = Regex.Replace(SymbolLines[i], @"(SPICEFILE=).*", m => @"SPICEFILE=" + fileName + "\r");
                     break;
                 }
             }

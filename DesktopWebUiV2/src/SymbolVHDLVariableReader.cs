@@ -68,7 +68,7 @@ namespace DesktopWebUiV2
                 {
                     // A CR is added back because the replacement also swallows the line's old CR.
                     // The names are written as they are, with no "$" substitution.
-                    SymbolLines[i] = Regex.Replace(SymbolLines[i], @"(VHDLFILE=).*", m => @"VHDLFILE=" + fileName + @"" + "\r");
+                    SymbolLines[i] = Regex.Replace(SymbolLines[i], @"(VHDLFILE=).*", m => @"VHDLFILE=" + fileName + "\r");
                 }
                 else if (Regex.IsMatch(SymbolLines[i], "VHDL="))
                 {

@@ -95,9 +95,7 @@ namespace DesktopWebUiV2
             if (response == null || response.Content == null) return null;
 
             // The body is a list of lists, one inner list per group in the response.
-            var data = JsonConvert.DeserializeObject<IEnumerable<IEnumerable<ComponentVhdl>>>(response.Content);
-            
-            return data;
+            return JsonConvert.DeserializeObject<IEnumerable<IEnumerable<ComponentVhdl>>>(response.Content);
         }
 
         public List<DesignEntity> GetAllDesigns()
@@ -180,7 +178,7 @@ namespace DesktopWebUiV2
                 var client = new RestClient();
                 client.BaseUrl = BASE_URL;
                 // The response is ignored, and the worker has no completion handler.
-                var response = client.Execute(request);
+                client.Execute(request);
             });
             worker.RunWorkerAsync();
         }

@@ -50,15 +50,13 @@ namespace DesktopWebUiV2.Converters
                 RemoveBadXaml(file);
                 using (XmlTextReader reader = new XmlTextReader(file))
                 {
-                    DrawingGroup img = (DrawingGroup)XamlReader.Load(reader);
-                    return img;
+                    return (DrawingGroup)XamlReader.Load(reader);
                 }
             }
             catch (Exception)
             {
                 Stream s = GenerateStreamFromString(Resources.badimage);
-                DrawingGroup img = (DrawingGroup)XamlReader.Load(new XmlTextReader(s));
-                return img;
+                return (DrawingGroup)XamlReader.Load(new XmlTextReader(s));
             }
 
             

@@ -19,7 +19,7 @@ namespace DesktopWebUiV2.SymbolGen
         public SymbolGenerator(ComponentVhdl component)
         {
             this.Component = component;
-            this.Src = string.Copy(this.Component.Src);
+            this.Src = this.Component.Src;
             // Comments run to end of line, so they are cut out before the newlines are flattened
             // to spaces; the reverse order would leave everything after the first comment
             // commented out.
@@ -177,8 +177,8 @@ namespace DesktopWebUiV2.SymbolGen
         /// </summary>
         private List<string> ParsePins(string port)
         {
-            string[] attribleDeclarations = port.Split(':');
-            string pinNames = attribleDeclarations[0].Replace(',', ' ');
+            string[] declarationParts = port.Split(':');
+            string pinNames = declarationParts[0].Replace(',', ' ');
             string[] allPins = pinNames.Split(' ');
             List<string> validPins = new List<string> { };
 
@@ -186,7 +186,7 @@ namespace DesktopWebUiV2.SymbolGen
             {
                 if (!string.IsNullOrWhiteSpace(pinName))
                 {
-                    validPins.Add(pinName + this.GetBitRange(attribleDeclarations[1]));
+                    validPins.Add(pinName + this.GetBitRange(declarationParts[1]));
                 }
             }
             
